@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+
+namespace RalviFen
+{
+    public class Session
+    {
+        public string Token, Login = "";
+        public long Uid;
+        /// <summary>
+        /// Unix seconds; -1 is a permanent subscription.
+        /// </summary>
+        public long SubUntil;
+        public bool SubActive;
+
+        public void Update(Dictionary<string, object> user)
+        {
+            Login = Api.S(user, "login");
+            Uid = Api.L(user, "uid");
+            SubUntil = Api.L(user, "sub_until");
+            object active;
+            SubActive = user.TryGetValue("sub_active", out active) && true.Equals(active);
+        }
+    }
+}
