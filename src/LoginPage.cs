@@ -36,6 +36,9 @@ namespace RalviFen
             Task.Run(() => Hwid.Get()); // прогрев HWID в фоне
         }
 
+        // The page is made once; the login saved by RegisterPage is filled in each time it shows.
+        public override void OnShown() { login.Text = Settings.Get("last_login", login.Text); }
+
         private async Task DoLogin()
         {
             // Stops a second request while one runs, e.g. Enter pressed after a click.
