@@ -12,6 +12,7 @@ namespace RalviFen
         /// </summary>
         public Session Session;
         private readonly Label note = new Label { AutoSize = true, Visible = false, BackColor = Theme.Card, Padding = new Padding(12, 8, 12, 8) };
+        private readonly Page[] pages;
         private readonly Timer noteTimer = new Timer { Interval = 4000 };
 
         public LoaderForm()
@@ -29,13 +30,14 @@ namespace RalviFen
             Login = new LoginPage(this);
             Register = new RegisterPage(this);
             Home = new MainPage(this);
-            foreach (Page p in new Page[] { Login, Register, Home }) { p.Visible = false; Controls.Add(p); }
+            pages = new Page[] { Login, Register, Home };
+            foreach (Page p in pages) { p.Visible = false; Controls.Add(p); }
             ShowPage(Login);
         }
 
         public void ShowPage(Page page)
         {
-            foreach (Page p in new Page[] { Login, Register, Home }) p.Visible = p == page;
+            foreach (Page p in pages) p.Visible = p == page;
             page.OnShown();
         }
 
