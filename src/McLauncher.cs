@@ -34,33 +34,27 @@ namespace RalviFen
             {
                 string[] name = ((string)lib["name"]).Split(':');
                 if (!Allowed(lib) || !seen.Add(name[0] + ":" + name[1] + (name.Length > 3 ? ":" + name[3] : ""))) continue;
-                var art = lib.ContainsKey("downloads") ? Obj(lib["downloads"], "artifact") : null;
-                string rel = art != null ? (string)art["path"] : lib.ContainsKey("downloads") ? null :
+                var downloads = Api.O(lib, "downloads");
+                var art = downloads != null ? Api.O(downloads, "artifact") : null;
+                string rel = art != null ? (string)art["path"] : downloads != null ? null :
                     string.Join("/", name[0].Replace('.', '/'), name[1], name[2], name[1] + "-" + name[2] + (name.Length > 3 ? "-" + name[3] : "") + ".jar");
                 if (rel != null) cp.Add(Path.Combine(dir, "libraries", rel));
             }
             cp.Add(Path.Combine(versions, parent, parent + ".jar"));
 
-            string component = (string)Obj(vanilla, "javaVersion")["component"];
+            string component = (string)Api.O(vanilla, "javaVersion")["component"];
             string java = Path.Combine(dir, "runtime", component, "windows-x64", component, "bin", "javaw.exe");
             if (!File.Exists(java)) java = "javaw";
             string args = "-Xmx" + mem + "M -cp " + Q(string.Join(Path.PathSeparator.ToString(), cp)) + " " + fabric["mainClass"] +
                 " --username " + nick + " --uuid " + OfflineUuid(nick) + " --accessToken 0 --version " + id +
                 " --gameDir " + Q(dir) + " --assetsDir " + Q(Path.Combine(dir, "assets")) +
-                " --assetIndex " + Obj(vanilla, "assetIndex")["id"];
+                " --assetIndex " + Api.O(vanilla, "assetIndex")["id"];
             return Process.Start(new ProcessStartInfo(java, args) { WorkingDirectory = dir, UseShellExecute = false });
         }
 
         private static Dictionary<string, object> Read(string file)
         {
             return new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Deserialize<Dictionary<string, object>>(File.ReadAllText(file));
-        }
-
-        private static Dictionary<string, object> Obj(object d, string k)
-        {
-            object v = null;
-            ((Dictionary<string, object>)d).TryGetValue(k, out v);
-            return v as Dictionary<string, object>;
         }
 
         private static IEnumerable<object> Libraries(Dictionary<string, object> profile)
@@ -75,7 +69,7 @@ namespace RalviFen
             bool allowed = false;
             foreach (Dictionary<string, object> rule in (IEnumerable)lib["rules"])
             {
-                var os = Obj(rule, "os");
+                var os = Api.O(rule, "os");
                 if (os == null || !os.ContainsKey("name") || (string)os["name"] == "windows") allowed = (string)rule["action"] == "allow";
             }
             return allowed;
