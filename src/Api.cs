@@ -23,27 +23,27 @@ namespace RalviFen
             using (var resp = await http.PostAsync(url, body))
             {
                 var res = json.Deserialize<Dictionary<string, object>>(await resp.Content.ReadAsStringAsync());
-                if (res.ContainsKey("error")) throw new Exception(S(res, "error"));
+                if (res.ContainsKey("error")) throw new Exception(GetString(res, "error"));
                 return res;
             }
         }
 
-        public static Dictionary<string, object> D(params object[] kv)
+        public static Dictionary<string, object> Body(params object[] kv)
         {
             var d = new Dictionary<string, object>();
             for (int i = 0; i + 1 < kv.Length; i += 2) d[(string)kv[i]] = kv[i + 1];
             return d;
         }
 
-        private static object V(Dictionary<string, object> d, string k)
+        private static object GetValue(Dictionary<string, object> d, string k)
         {
             object v;
             return d.TryGetValue(k, out v) ? v : null;
         }
 
-        public static string S(Dictionary<string, object> d, string k) { return Convert.ToString(V(d, k)); }
-        public static Dictionary<string, object> O(Dictionary<string, object> d, string k) { return V(d, k) as Dictionary<string, object>; }
-        public static long L(Dictionary<string, object> d, string k) { return Convert.ToInt64(V(d, k)); }
+        public static string GetString(Dictionary<string, object> d, string k) { return Convert.ToString(GetValue(d, k)); }
+        public static Dictionary<string, object> GetObject(Dictionary<string, object> d, string k) { return GetValue(d, k) as Dictionary<string, object>; }
+        public static long GetLong(Dictionary<string, object> d, string k) { return Convert.ToInt64(GetValue(d, k)); }
 
         public static string FormatSub(long unix)
         {

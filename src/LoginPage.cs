@@ -50,9 +50,9 @@ namespace RalviFen
             try
             {
                 string hwid = await Task.Run(() => Hwid.Get());
-                var res = await Api.PostAsync("/api/login", Api.D("login", login.Text.Trim(), "password", pass.Text, "hwid", hwid));
-                var sess = new Session { Token = Api.S(res, "token") };
-                sess.Update(Api.O(res, "user"));
+                var res = await Api.PostAsync("/api/login", Api.Body("login", login.Text.Trim(), "password", pass.Text, "hwid", hwid));
+                var sess = new Session { Token = Api.GetString(res, "token") };
+                sess.Update(Api.GetObject(res, "user"));
                 F.Session = sess;
                 // Stores the login the server returned, not the typed text.
                 Settings.Set("last_login", sess.Login);

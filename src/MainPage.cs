@@ -151,11 +151,11 @@ namespace RalviFen {
             if (key == "") { F.Notify("Введите ключ", true); return; }
             btnActivate.Busy = true; btnActivate.Text = "Проверка...";
             try {
-                var r = await Api.PostAsync("/api/activate", Api.D("token", F.Session.Token, "key", key));
+                var r = await Api.PostAsync("/api/activate", Api.Body("token", F.Session.Token, "key", key));
                 // The session is refreshed from the server's user object before the reply is
                 // shown.
-                F.Session.Update(Api.O(r, "user"));
-                long days = Api.L(r, "days");
+                F.Session.Update(Api.GetObject(r, "user"));
+                long days = Api.GetLong(r, "days");
                 keyInput.Text = "";
                 // A days value of zero or less is reported as a permanent subscription.
                 F.Notify(days <= 0 ? "Ключ активирован: подписка навсегда!" : "Ключ активирован: +" + days + " дн.", false);
@@ -191,8 +191,8 @@ namespace RalviFen {
                 SetProgress(10, "Проверка подписки...");
                 // If the server rejects the launch, the exception skips McLauncher entirely and
                 // goes to HandleError.
-                var r = await Api.PostAsync("/api/launch", Api.D("token", F.Session.Token, "hwid", Hwid.Get()));
-                F.Session.Update(Api.O(r, "user"));
+                var r = await Api.PostAsync("/api/launch", Api.Body("token", F.Session.Token, "hwid", Hwid.Get()));
+                F.Session.Update(Api.GetObject(r, "user"));
                 SetProgress(40, "Сборка запуска Fabric 1.21.11...");
                 // Read on the UI thread before handing off to the background task.
                 int mem = ram.Value;

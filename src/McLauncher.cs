@@ -34,21 +34,21 @@ namespace RalviFen
             {
                 string[] name = ((string)lib["name"]).Split(':');
                 if (!Allowed(lib) || !seen.Add(name[0] + ":" + name[1] + (name.Length > 3 ? ":" + name[3] : ""))) continue;
-                var downloads = Api.O(lib, "downloads");
-                var art = downloads != null ? Api.O(downloads, "artifact") : null;
+                var downloads = Api.GetObject(lib, "downloads");
+                var art = downloads != null ? Api.GetObject(downloads, "artifact") : null;
                 string rel = art != null ? (string)art["path"] : downloads != null ? null :
                     string.Join("/", name[0].Replace('.', '/'), name[1], name[2], name[1] + "-" + name[2] + (name.Length > 3 ? "-" + name[3] : "") + ".jar");
                 if (rel != null) cp.Add(Path.Combine(dir, "libraries", rel));
             }
             cp.Add(Path.Combine(versions, parent, parent + ".jar"));
 
-            string component = (string)Api.O(vanilla, "javaVersion")["component"];
+            string component = (string)Api.GetObject(vanilla, "javaVersion")["component"];
             string java = Path.Combine(dir, "runtime", component, "windows-x64", component, "bin", "javaw.exe");
             if (!File.Exists(java)) java = "javaw";
             string args = "-Xmx" + mem + "M -cp " + Q(string.Join(Path.PathSeparator.ToString(), cp)) + " " + fabric["mainClass"] +
                 " --username " + nick + " --uuid " + OfflineUuid(nick) + " --accessToken 0 --version " + id +
                 " --gameDir " + Q(dir) + " --assetsDir " + Q(Path.Combine(dir, "assets")) +
-                " --assetIndex " + Api.O(vanilla, "assetIndex")["id"];
+                " --assetIndex " + Api.GetObject(vanilla, "assetIndex")["id"];
             return Process.Start(new ProcessStartInfo(java, args) { WorkingDirectory = dir, UseShellExecute = false });
         }
 
@@ -69,7 +69,7 @@ namespace RalviFen
             bool allowed = false;
             foreach (Dictionary<string, object> rule in (IEnumerable)lib["rules"])
             {
-                var os = Api.O(rule, "os");
+                var os = Api.GetObject(rule, "os");
                 if (os == null || !os.ContainsKey("name") || (string)os["name"] == "windows") allowed = (string)rule["action"] == "allow";
             }
             return allowed;

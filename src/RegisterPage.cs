@@ -70,9 +70,9 @@ namespace RalviFen
             try
             {
                 string hwid = await Task.Run(() => Hwid.Get());
-                var res = await Api.PostAsync("/api/register", Api.D("login", login.Text.Trim(), "password", pass.Text, "hwid", hwid));
+                var res = await Api.PostAsync("/api/register", Api.Body("login", login.Text.Trim(), "password", pass.Text, "hwid", hwid));
                 Settings.Set("last_login", login.Text.Trim());
-                F.Notify("Аккаунт создан! Ваш UID: " + Api.L(res, "uid") + ". Теперь войдите", false);
+                F.Notify("Аккаунт создан! Ваш UID: " + Api.GetLong(res, "uid") + ". Теперь войдите", false);
                 // Cleared only on success, so a rejected attempt can be retried as typed.
                 pass.Text = ""; pass2.Text = "";
                 F.ShowPage(F.Login);

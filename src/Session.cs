@@ -14,9 +14,9 @@ namespace RalviFen
 
         public void Update(Dictionary<string, object> user)
         {
-            Login = Api.S(user, "login");
-            Uid = Api.L(user, "uid");
-            SubUntil = Api.L(user, "sub_until");
+            Login = Api.GetString(user, "login");
+            Uid = Api.GetLong(user, "uid");
+            SubUntil = Api.GetLong(user, "sub_until");
             object active;
             SubActive = user.TryGetValue("sub_active", out active) && true.Equals(active);
         }

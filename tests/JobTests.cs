@@ -59,7 +59,7 @@ public class JobTests
 
     static void Register(string login, string password)
     {
-        Task.Run(() => Api.PostAsync("/api/register", Api.D("login", login, "password", password, "hwid", Hwid.Get()))).Wait();
+        Task.Run(() => Api.PostAsync("/api/register", Api.Body("login", login, "password", password, "hwid", Hwid.Get()))).Wait();
     }
 
     static LoaderForm LoggedIn(string login)
