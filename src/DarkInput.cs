@@ -17,7 +17,7 @@ namespace RalviFen
             Box.BorderStyle = BorderStyle.None;
             Box.BackColor = Theme.Input;
             Box.ForeColor = Theme.Text;
-            Box.Font = Theme.F(10.5f);
+            Box.Font = Theme.Font(10.5f);
             if (password) Box.PasswordChar = '●';
             // The placeholder lies over the empty box; a click on it goes to the box.
             hint = new Label { Text = placeholder, Font = Box.Font, ForeColor = Theme.Muted, BackColor = Theme.Input, Cursor = Cursors.IBeam };
@@ -42,7 +42,7 @@ namespace RalviFen
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            Theme.Hq(e.Graphics);
+            Theme.HighQuality(e.Graphics);
             using (var p = Theme.Round(new RectangleF(0.5f, 0.5f, Width - 1.5f, Height - 1.5f), 10f))
             using (var b = new SolidBrush(Theme.Input))
             using (var pen = new Pen(Theme.InputBorder))

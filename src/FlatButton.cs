@@ -21,7 +21,7 @@ namespace RalviFen
             SetStyle(ControlStyles.UserPaint | ControlStyles.SupportsTransparentBackColor |
                      ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
             BackColor = Color.Transparent;
-            Font = Theme.F(10.5f, FontStyle.Bold);
+            Font = Theme.Font(10.5f, FontStyle.Bold);
             Cursor = Cursors.Hand;
         }
         protected override void OnMouseEnter(EventArgs e) { hover = true; Invalidate(); base.OnMouseEnter(e); }
@@ -31,7 +31,7 @@ namespace RalviFen
         protected override void OnPaint(PaintEventArgs e)
         {
             Graphics g = e.Graphics;
-            Theme.Hq(g);
+            Theme.HighQuality(g);
             using (var p = Theme.Round(new RectangleF(0.5f, 0.5f, Width - 1.5f, Height - 1.5f), 10f))
             {
                 if (accent)

@@ -23,7 +23,7 @@ namespace RalviFen
             MaximizeBox = false;
             StartPosition = FormStartPosition.CenterScreen;
             BackColor = Theme.Back;
-            note.Font = Theme.F(9.5f, FontStyle.Bold);
+            note.Font = Theme.Font(9.5f, FontStyle.Bold);
             noteTimer.Tick += (s, e) => { noteTimer.Stop(); note.Visible = false; };
             Controls.Add(note);
 

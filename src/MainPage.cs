@@ -57,7 +57,7 @@ namespace RalviFen {
             // progress bar at Bottom-90 and the button at Bottom-74.
             lblStatus = Home(AddLabel("", heroRect.X + 28, heroRect.Bottom - 116, 9.5f, FontStyle.Regular, Theme.Muted));
             btnInject = Home(AddButton("INJECT", heroRect.X + 24, heroRect.Bottom - 74, heroRect.Width - 48, 52, true));
-            btnInject.Font = Theme.F(13, FontStyle.Bold);
+            btnInject.Font = Theme.Font(13, FontStyle.Bold);
             btnInject.Click += async (s, e) => await Inject();
 
             // settings tab
@@ -218,7 +218,7 @@ namespace RalviFen {
         protected override void OnPaint(PaintEventArgs e) {
             base.OnPaint(e);
             Graphics g = e.Graphics;
-            Theme.Hq(g);
+            Theme.HighQuality(g);
             Session s = F.Session;
 
             // аватар в шапке сайдбара
@@ -226,21 +226,21 @@ namespace RalviFen {
             using (LinearGradientBrush lg = new LinearGradientBrush(av, Theme.Accent, Theme.Accent2, 45f)) g.FillEllipse(lg, av);
             // Falls back to "?" with no session or an empty login.
             string letter = s != null && s.Login.Length > 0 ? s.Login.Substring(0, 1).ToUpper() : "?";
-            using (Font f = Theme.F(14, FontStyle.Bold))
+            using (Font f = Theme.Font(14, FontStyle.Bold))
                 TextRenderer.DrawText(g, letter, f, av, Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
 
             // The settings tab draws only the avatar. The rest belongs to the home tab.
             if (settingsTab) return;
             // карточка «Аккаунт» — инфо профиля
             Rectangle ar = accRect;
-            using (Font f = Theme.F(11f, FontStyle.Bold))
+            using (Font f = Theme.Font(11f, FontStyle.Bold))
                 TextRenderer.DrawText(g, "Аккаунт", f, new Point(ar.X + 20, ar.Y + 16), Theme.Text);
             string[,] rows = new string[,] { { "Логин", s != null ? s.Login : "—" },
                 { "UID", s != null ? s.Uid.ToString() : "—" },
                 { "Подписка", s == null ? "—" : s.SubActive ? Api.FormatSub(s.SubUntil) : "нет" },
                 { "Ник в игре", nickInput.Text.Trim() == "" ? "—" : nickInput.Text.Trim() },
                 { "RAM", ram.Value + " MB" } };
-            using (Font fk = Theme.F(9.5f), fv = Theme.F(9.5f, FontStyle.Bold))
+            using (Font fk = Theme.Font(9.5f), fv = Theme.Font(9.5f, FontStyle.Bold))
             using (Pen line = new Pen(Color.FromArgb(30, 255, 255, 255))) {
                 for (int i = 0; i < rows.GetLength(0); i++) {
                     // Rows are 42 px apart from 56 px below the card top, so the fifth row lands
@@ -279,18 +279,18 @@ namespace RalviFen {
                 g.ResetClip();
             }
 
-            using (Font small = Theme.F(9f, FontStyle.Bold))
+            using (Font small = Theme.Font(9f, FontStyle.Bold))
                 TextRenderer.DrawText(g, "MINECRAFT 1.21.11", small, new Point(h.X + 28, h.Y + 30), Theme.Accent);
-            using (Font title = Theme.F(32, FontStyle.Bold))
+            using (Font title = Theme.Font(32, FontStyle.Bold))
             using (LinearGradientBrush tb = new LinearGradientBrush(new Rectangle(h.X + 24, h.Y + 50, 330, 60), Color.White,
                 Color.FromArgb(200, 180, 255), 0f))
                 g.DrawString("RalviFen", title, tb, h.X + 20, h.Y + 50);
-            using (Font small = Theme.F(12.5f))
+            using (Font small = Theme.Font(12.5f))
                 TextRenderer.DrawText(g, "Inject RalviFen 1.21.11", small, new Point(h.X + 28, h.Y + 108), Theme.Text);
 
             string[] info = { "Версия:  1.21.11", "RAM:  " + ram.Value + " MB",
                 "Статус:  " + (s != null && s.SubActive ? "подписка активна" : "нет подписки") };
-            using (Font f = Theme.F(10))
+            using (Font f = Theme.Font(10))
             for (int i = 0; i < info.Length; i++) {
                 // Only the status dot turns red when there is no subscription.
                 using (SolidBrush d = new SolidBrush(i == 2 && (s == null || !s.SubActive) ? Theme.Bad : Theme.Accent))

@@ -29,7 +29,7 @@ namespace RalviFen
         protected override void OnPaint(PaintEventArgs e)
         {
             Graphics g = e.Graphics;
-            Theme.Hq(g);
+            Theme.HighQuality(g);
             // A half-pixel inset keeps the antialiased rounded edge inside the control. For 40 px
             // the path spans 0.5 to 39.
             RectangleF r = new RectangleF(0.5f, 0.5f, Width - 1.5f, Height - 1.5f);

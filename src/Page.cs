@@ -22,7 +22,7 @@ namespace RalviFen
 
         public Label AddLabel(string text, int x, int y, float size, FontStyle style, Color color)
         {
-            return Add(new Label { Text = text, Location = new Point(x, y), AutoSize = true, Font = Theme.F(size, style),
+            return Add(new Label { Text = text, Location = new Point(x, y), AutoSize = true, Font = Theme.Font(size, style),
                 ForeColor = color, BackColor = Color.Transparent });
         }
 
@@ -40,7 +40,7 @@ namespace RalviFen
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            Theme.Hq(e.Graphics);
+            Theme.HighQuality(e.Graphics);
             using (var b = new SolidBrush(Theme.Card))
                 foreach (Rectangle r in Cards)
                     using (var p = Theme.Round(r, 14)) e.Graphics.FillPath(b, p);

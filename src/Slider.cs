@@ -52,7 +52,7 @@ namespace RalviFen
         protected override void OnPaint(PaintEventArgs e)
         {
             Graphics g = e.Graphics;
-            Theme.Hq(g);
+            Theme.HighQuality(g);
             float w = Width - 2 * Pad, y = Height / 2f - 3;
             float x = Pad + (Max > Min ? w * (value - Min) / (Max - Min) : 0);
             using (var p = Theme.Round(new RectangleF(Pad, y, w, 6), 3))
