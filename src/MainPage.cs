@@ -112,14 +112,14 @@ namespace RalviFen {
 
         public override void OnShown() {
             ShowTab(false);
-            Refresh_();
+            ShowSession();
             // Defaults the nick to the login only when none is stored. The TextChanged handler
             // then persists it.
             if (nickInput.Text == "" && F.Session != null) nickInput.Text = F.Session.Login;
             lblRam.Left = 876 - lblRam.Width;
         }
 
-        void Refresh_() {
+        void ShowSession() {
             Session s = F.Session;
             if (s == null) return;
             lblUser.Text = s.Login;
@@ -159,7 +159,7 @@ namespace RalviFen {
                 keyInput.Text = "";
                 // A days value of zero or less is reported as a permanent subscription.
                 F.Notify(days <= 0 ? "Ключ активирован: подписка навсегда!" : "Ключ активирован: +" + days + " дн.", false);
-                Refresh_();
+                ShowSession();
             } catch (Exception ex) { HandleError(ex); } finally { btnActivate.Busy = false; btnActivate.Text = "Активировать"; }
         }
 
@@ -209,7 +209,7 @@ namespace RalviFen {
                 // Keeps the full bar visible before the finally block resets progress and the
                 // button.
                 await Task.Delay(1500);
-            } catch (Exception ex) { HandleError(ex); } finally { progress = -1; btnInject.Busy = false; Refresh_(); }
+            } catch (Exception ex) { HandleError(ex); } finally { progress = -1; btnInject.Busy = false; ShowSession(); }
         }
 
         readonly Rectangle heroRect = new Rectangle(420, 96, 476, 460);
