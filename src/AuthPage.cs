@@ -8,13 +8,13 @@ namespace RalviFen
         /// <summary>
         /// Left edge and width of the form column, centred in the window.
         /// </summary>
-        public readonly int CX, CW = 320;
+        public readonly int ColumnX, ColumnWidth = 320;
 
         public AuthPage(LoaderForm f)
         {
             F = f;
-            CX = (f.ClientSize.Width - CW) / 2;
-            Cards.Add(new Rectangle(CX - 40, 56, CW + 80, 468));
+            ColumnX = (f.ClientSize.Width - ColumnWidth) / 2;
+            Cards.Add(new Rectangle(ColumnX - 40, 56, ColumnWidth + 80, 468));
         }
     }
 }

@@ -12,7 +12,7 @@ namespace RalviFen
 
         public LoginPage(LoaderForm f) : base(f)
         {
-            int x = CX, w = CW;
+            int x = ColumnX, w = ColumnWidth;
             AddLabel("С возвращением!", x - 3, 104, 21f, FontStyle.Bold, Theme.Text);
             AddLabel("Войдите в свой аккаунт RalviFen", x, 146, 10f, FontStyle.Regular, Theme.Muted);
 

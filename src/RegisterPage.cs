@@ -13,7 +13,7 @@ namespace RalviFen
 
         public RegisterPage(LoaderForm f) : base(f)
         {
-            int x = CX, w = CW;
+            int x = ColumnX, w = ColumnWidth;
             AddLabel("Регистрация", x - 3, 84, 21f, FontStyle.Bold, Theme.Text);
             AddLabel("Аккаунт привяжется к этому ПК", x, 124, 10f, FontStyle.Regular, Theme.Muted);
 
