@@ -69,7 +69,7 @@ namespace RalviFen {
             int tot = Native.TotalRamMb();
             // Leaves 1024 MB for the system and rounds down to the 256 step, with 2048 as the
             // floor. For example, 16384 gives 15360, and 3000 gives 1792, which is raised to 2048.
-            ram.Min = 1024; ram.Step = 256; ram.Max = Math.Max(2048, (tot - 1024) / 256 * 256);
+            ram.Min = 1024; ram.Step = 256; ram.Max = Math.Max(2048, (tot - 1024) / ram.Step * ram.Step);
             ram.Bounds = new Rectangle(116, 216, 768, 30);
             // A missing or non-numeric saved value falls back to 4096.
             int rv; if (!int.TryParse(Settings.Get("ram", "4096"), out rv)) rv = 4096;
