@@ -45,9 +45,9 @@ namespace RalviFen
             string component = (string)Api.GetObject(vanilla, "javaVersion")["component"];
             string java = Path.Combine(dir, "runtime", component, "windows-x64", component, "bin", "javaw.exe");
             if (!File.Exists(java)) java = "javaw";
-            string args = "-Xmx" + mem + "M -cp " + Q(string.Join(Path.PathSeparator.ToString(), cp)) + " " + fabric["mainClass"] +
+            string args = "-Xmx" + mem + "M -cp " + Quote(string.Join(Path.PathSeparator.ToString(), cp)) + " " + fabric["mainClass"] +
                 " --username " + nick + " --uuid " + OfflineUuid(nick) + " --accessToken 0 --version " + id +
-                " --gameDir " + Q(dir) + " --assetsDir " + Q(Path.Combine(dir, "assets")) +
+                " --gameDir " + Quote(dir) + " --assetsDir " + Quote(Path.Combine(dir, "assets")) +
                 " --assetIndex " + Api.GetObject(vanilla, "assetIndex")["id"];
             return Process.Start(new ProcessStartInfo(java, args) { WorkingDirectory = dir, UseShellExecute = false });
         }
@@ -85,6 +85,6 @@ namespace RalviFen
             return BitConverter.ToString(h).Replace("-", "").ToLowerInvariant().Insert(20, "-").Insert(16, "-").Insert(12, "-").Insert(8, "-");
         }
 
-        private static string Q(string s) { return "\"" + s + "\""; }
+        private static string Quote(string s) { return "\"" + s + "\""; }
     }
 }
